@@ -56,6 +56,8 @@ public class ButtonControls : MonoBehaviour
 
     public void LoadMenu()
     {
+        // Like Restart and NextLevel: a pause or result screen leaves timeScale at 0.
+        Time.timeScale = 1;
         if (GameObject.Find("SoundManager"))
         {
             GameObject.Find("SoundManager").GetComponent<AudioSource>().Play();

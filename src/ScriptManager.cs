@@ -16,6 +16,7 @@ public class ScriptManager : MonoBehaviour
         levelFailedContainer, levelCompleteContainer, gameUIContainer, policeObj, fadeObj,description,playerHealthslider;
     public Text timeText, objectiveText, killStreakText;
     public AudioClip levelResultSound;
+    public AudioClip alarmSound;
 
     private string[] Objectives;
 
@@ -69,6 +70,7 @@ public class ScriptManager : MonoBehaviour
     {
         SetDestinations();
         SetLevelTasks();
+        SetDifficultyOnModes();
         SetStartPosition(player);
     }
 
@@ -107,6 +109,7 @@ public class ScriptManager : MonoBehaviour
         if (totalKillCount > 0)
         {
             killStreakText.text = killCount + " / " + totalKillCount;
+            killStreakText.transform.parent.gameObject.SetActive(true);
         }
         else
         {
@@ -147,6 +150,10 @@ public class ScriptManager : MonoBehaviour
 
     void ActiveAlarm()
     {
+        var audioObj = GetComponent<AudioSource>();
+
+        audioObj.clip = alarmSound;
+        audioObj.Play();
     }
 
     public void ActivePlayerButtons(int index)

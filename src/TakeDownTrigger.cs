@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 public class TakeDownTrigger : MonoBehaviour
 {
@@ -26,6 +27,8 @@ public class TakeDownTrigger : MonoBehaviour
             if (!isTriggered)
             {
                 btnTackle.SetActive(true);
+                // TackleAttack hides the shared button's Image.
+                btnTackle.GetComponent<Image>().enabled = true;
 
                 takeDown.player = player;
                 takeDown.police = police;
