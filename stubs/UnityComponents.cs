@@ -74,12 +74,13 @@ namespace UnityEngine.AI
         // Called by the frame loop while the agent is enabled.
         internal void Move()
         {
+            if (!hasDestination || stopped)
+            {
+                return;
+            }
             Vector3 toGo = destination - transform.position;
             float step = speed * Time.deltaTime;
-            if (hasDestination && !stopped)
-            {
-                transform.position = toGo.magnitude <= step ? destination : transform.position + toGo * (step / toGo.magnitude);
-            }
+            transform.position = toGo.magnitude <= step ? destination : transform.position + toGo * (step / toGo.magnitude);
         }
     }
 }

@@ -295,7 +295,7 @@ namespace UnityEngine
             Each<MonoBehaviour>(s => !s.awoken, s => { s.awoken = true; s.Call("Awake"); });
             Each<MonoBehaviour>(s => s.enabled && !s.started, s => { s.started = true; s.Call("Start"); });
             Each<MonoBehaviour>(s => s.enabled && s.started, s => s.Call("Update"));
-            Each<MonoBehaviour>(s => true, s => s.routines.ToList().Where(r => s.routines.Contains(r) && r.Ready).ToList().ForEach(r => r.Resume(s)));
+            Each<MonoBehaviour>(s => true, s => s.routines.ToList().ForEach(r => ResumeIfReady(s, r)));
             Each<NavMeshAgent>(a => a.enabled, a => a.Move());
             Each<MonoBehaviour>(s => s.enabled && s.started, s => s.Call("LateUpdate"));
             foreach (var destroy in destroys.Where(d => d.due <= gameTime).ToList())
@@ -308,6 +308,15 @@ namespace UnityEngine
             }
             Input.keysDown.Clear();
             SceneManager.EndOfFrame();
+        }
+
+        // A routine that an earlier one ended in this frame stays ended.
+        static void ResumeIfReady(MonoBehaviour owner, Routine routine)
+        {
+            if (owner.routines.Contains(routine) && routine.Ready)
+            {
+                routine.Resume(owner);
+            }
         }
 
         // Calls act on each component of type T whose object is active and that is not destroyed,
