@@ -135,6 +135,30 @@ public abstract class GameTest
         return collider;
     }
 
+    protected static MainMenuManager BuildMainMenu(out AudioSource music)
+    {
+        music = Add<AudioSource>("SoundManager");
+        MainMenuManager menu = Add<MainMenuManager>("MainMenu");
+        menu.gameObject.AddComponent<AudioSource>();
+        menu.soundBtn = Add<Button>("Sound");
+        menu.muteBtn = Add<Button>("Mute");
+        menu.loadingImg = Hidden("Loading");
+        menu.bar = Add<Image>("Bar");
+        Engine.Step(Frame);
+        return menu;
+    }
+
+    // The mode screen: the player picks a mode, and LevelSelect loads.
+    protected static void ChooseMode(string mode)
+    {
+        LevelSelectManager modes = Add<LevelSelectManager>("ModeSelection");
+        modes.gameObject.AddComponent<AudioSource>();
+        modes.isLevelSelect = false;
+        Engine.Step(Frame);
+        modes.ModeSelection(mode);
+        Engine.Step(Frame);
+    }
+
     protected static LevelSelectManager BuildLevelSelect()
     {
         LevelSelectManager select = Add<LevelSelectManager>("LevelSelect");

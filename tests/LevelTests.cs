@@ -43,12 +43,7 @@ public class LevelTests : GameTest
         foreach ((string mode, float health) in new[] { ("Hard", 94f), ("Easy", 90f) })
         {
             Engine.Reset();
-            LevelSelectManager modes = Add<LevelSelectManager>("ModeSelection");
-            modes.gameObject.AddComponent<AudioSource>();
-            modes.isLevelSelect = false;
-            Engine.Step(Frame);
-            modes.ModeSelection(mode);
-            Engine.Step(Frame);
+            ChooseMode(mode);
             BuildLevel(3);
             FightingScript enemy = Enemy("Guard", new Vector3(40, 0, 0));
             gm.enemies = new[] { enemy.gameObject };
@@ -239,12 +234,7 @@ public class LevelTests : GameTest
         Engine.Step(Frame);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 
-        MainMenuManager menu = Add<MainMenuManager>("MainMenu");
-        menu.gameObject.AddComponent<AudioSource>();
-        menu.loadingImg = Hidden("Loading");
-        menu.bar = Add<Image>("Bar");
-        Engine.Step(Frame);
-        menu.PlayGame();
+        BuildMainMenu(out _).PlayGame();
         RunUntil(() => SceneManager.GetActiveScene().name == "LevelSelect");
     }
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 // Jobs 1 to 4: the intro, the music, the main menu, mode and level select.
@@ -84,19 +83,6 @@ public class MenuTests : GameTest
         Assert.True(first);
     }
 
-    MainMenuManager BuildMainMenu(out AudioSource music)
-    {
-        music = Add<AudioSource>("SoundManager");
-        MainMenuManager menu = Add<MainMenuManager>("MainMenu");
-        menu.gameObject.AddComponent<AudioSource>();
-        menu.soundBtn = Add<Button>("Sound");
-        menu.muteBtn = Add<Button>("Mute");
-        menu.loadingImg = Hidden("Loading");
-        menu.bar = Add<Image>("Bar");
-        Engine.Step(Frame);
-        return menu;
-    }
-
     [Fact]
     public void PlayGameLoadsLevelSelectTenSecondsLaterBehindTheBar()
     {
@@ -135,12 +121,7 @@ public class MenuTests : GameTest
     [Fact]
     public void ModeAndLevelChoicesAreSavedAndTheirScenesLoad()
     {
-        LevelSelectManager modes = Add<LevelSelectManager>("ModeSelection");
-        modes.gameObject.AddComponent<AudioSource>();
-        modes.isLevelSelect = false;
-        Engine.Step(Frame);
-        modes.ModeSelection("Hard");
-        Engine.Step(Frame);
+        ChooseMode("Hard");
         Assert.Equal("Hard", PlayerPrefs.GetString("CurrentMode"));
         Assert.Equal("LevelSelect", SceneManager.GetActiveScene().name);
 
