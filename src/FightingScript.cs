@@ -295,6 +295,17 @@ public class FightingScript : MonoBehaviour {
         {
            player.FindChild("Arrow").gameObject.SetActive(true);
            Time.timeScale = 0.4f;
+           // SetDieScene has disabled this script's Update, so a routine eases time back.
+           StartCoroutine(EaseTimeScale());
+        }
+    }
+
+    IEnumerator EaseTimeScale()
+    {
+        while (Time.timeScale < 1)
+        {
+            yield return null;
+            IncreaseTimeScale();
         }
     }
 

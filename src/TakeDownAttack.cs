@@ -27,10 +27,12 @@ public class TakeDownAttack : MonoBehaviour
         police.GetComponent<Animator>().SetTrigger("tackled");
         print("han");
 
-        StartCoroutine(WaitForKilled());
+        StartCoroutine(WaitForKilled(police, triggerObject, objectToOpen, canDie));
     }
 
-    IEnumerator WaitForKilled()
+    // Takes this takedown's guard, trigger and settings, which another trigger may rebind
+    // during the waits.
+    IEnumerator WaitForKilled(Transform police, TakeDownTrigger triggerObject, GameObject objectToOpen, bool canDie)
     {
         // The 5 s wait is meant to cover the tackle animation. The extra 3 s is spent only when
         // the guard actually dies.
@@ -51,13 +53,13 @@ public class TakeDownAttack : MonoBehaviour
 
         if (objectsToGather.Length > 0)
         {
-            GatherAround();
+            GatherAround(police);
         }
         // The trigger is destroyed last, so this takedown cannot be offered again.
         Destroy(triggerObject.gameObject);
     }
 
-    void GatherAround()
+    void GatherAround(Transform police)
     {
         foreach (GameObject o in objectsToGather)
         {

@@ -33,17 +33,9 @@ public class TakeDownTrigger : MonoBehaviour
                 takeDown.player = player;
                 takeDown.police = police;
 
-                if (currentObject)
-                {
-                    // Empty currentObject and nearPos leave the previous trigger's values on the
-                    // shared button, so they can carry over from another takedown.
-                    takeDown.objectToOpen = currentObject;
-                }
-
-                if (nearPos)
-                {
-                    takeDown.nearPos = nearPos;
-                }
+                // Empty ones clear the previous trigger's values on the shared button.
+                takeDown.objectToOpen = currentObject;
+                takeDown.nearPos = nearPos;
 
                 takeDown.canDie = canDieObject;
 

@@ -143,8 +143,12 @@ public class EnemyTests : GameTest
         FightingScript gatherer = Enemy("Gatherer", new Vector3(40, 0, 0));
         button.objectsToGather = new[] { gatherer.gameObject };
         FightingScript guard = Enemy("Guard1", new Vector3(30, 0, 0));
-        TakeDownTrigger first = Trigger(button, guard, Hidden("Cell"));
-        TakeDownTrigger second = Trigger(button, Enemy("Guard2", new Vector3(50, 0, 0)), null);
+        GameObject cell = Hidden("Cell");
+        TakeDownTrigger first = Trigger(button, guard, cell);
+        first.nearPos = new GameObject("NearGuard1").transform;
+        first.nearPos.position = new Vector3(29, 0, 0);
+        FightingScript guard2 = Enemy("Guard2", new Vector3(50, 0, 0));
+        TakeDownTrigger second = Trigger(button, guard2, null);
         StartLevel();
 
         first.gameObject.SendMessage("OnTriggerEnter", playerCollider);
@@ -156,20 +160,27 @@ public class EnemyTests : GameTest
 
         button.TackleAttack();
         Assert.False(image.enabled);
+        Assert.Equal(29, player.transform.position.x);
         Assert.True(player.GetComponent<Animator>().GetBool("tackle"));
         Assert.True(guard.GetComponent<Animator>().GetBool("tackled"));
         Run(4.9f);
         Assert.False(guard.die);
-        Run(0.2f);
-        Assert.True(guard.die);
-        RunUntil(() => !first);
-        Assert.True(button.objectToOpen.activeSelf);
-        Assert.Same(guard.transform, gatherer.otherTarget);
-        Assert.True(gatherer.canReachToOtherTarget);
-
+        // The next guard's trigger offers the button while the first takedown still runs.
         second.gameObject.SendMessage("OnTriggerEnter", playerCollider);
         Assert.True(button.gameObject.activeSelf && image.enabled);
         Assert.Equal("Guard2", button.police.name);
+        Run(0.2f);
+        Assert.True(guard.die);
+        RunUntil(() => !first);
+        Assert.True(cell.activeSelf);
+        Assert.Same(guard.transform, gatherer.otherTarget);
+        Assert.True(gatherer.canReachToOtherTarget);
+        Assert.True(second && !guard2.die);
+
+        // The second trigger has no nearPos: its takedown leaves the player where it stands.
+        player.transform.position = new Vector3(48, 0, 0);
+        button.TackleAttack();
+        Assert.Equal(48, player.transform.position.x);
     }
 
     [Fact]

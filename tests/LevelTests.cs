@@ -87,8 +87,8 @@ public class LevelTests : GameTest
     {
         BuildLevel(9);
         FightingScript first = Enemy("Witness1", new Vector3(30, 0, 0));
+        // No enemy is left alive whose Update would ease time back.
         FightingScript last = Enemy("Witness2", new Vector3(40, 0, 0));
-        Enemy("Guard", new Vector3(50, 0, 0));
         StartLevel();
         Assert.True(gm.killStreakText.transform.parent.gameObject.activeSelf);
         Assert.Equal("0 / 2", gm.killStreakText.text);
