@@ -4,7 +4,7 @@ using UnityEngine.AI;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 11, 12 and 14: the enemy, the takedown and the police alert.
+// The enemy, the takedown and the police alert.
 public class EnemyTests : GameTest
 {
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 5 to 10 and 18: a level's start, timer, kill target, waypoints, result, buttons and helpers.
+// A level's start, timer, kill target, waypoints, result, buttons and helpers.
 public class LevelTests : GameTest
 {
     [Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 1 to 4: the intro, the music, the main menu, mode and level select.
+// The intro, the music, the main menu, mode and level select.
 public class MenuTests : GameTest
 {
     LoadingTimer BuildIntro(out GameObject tween)

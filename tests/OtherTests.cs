@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 13, 15, 16 and 17: the conversation, the camera, the screenshot and the selected items.
+// The conversation, the camera, the screenshot and the selected items.
 public class OtherTests : GameTest
 {
     [Fact]
